@@ -1,0 +1,9 @@
+using UnityEngine;
+using Fabric.Runtime;
+
+namespace Fabric.Internal
+{
+	public class FabricInit : MonoBehaviour
+	{
+	}
+}

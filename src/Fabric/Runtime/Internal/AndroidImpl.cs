@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace Fabric.Runtime.Internal
+{
+	class AndroidImpl : Impl
+	{
+
+
+		private static readonly AndroidJavaClass FabricInitializer =
+			new AndroidJavaClass("io.fabric.unity.android.FabricInitializer");
+
+		public AndroidImpl ()
+		{
+		}
+
+		public override string Initialize()
+		{
+			string message =FabricInitializer.CallStatic<string> ("JNI_InitializeFabric");
+			return message;
+		}
+	}
+}
