@@ -23,6 +23,7 @@ namespace Api {
 		}
 
 		public  void SaveZipFife (string zipName , CallBack callback) {
+			StartCoroutine (GetImageProgress (AppConfig.API_RES_ASSETE_URL, zipName, callback));
 		}
 
 		public float getProgress () {

@@ -5,5 +5,9 @@ namespace Fabric.Internal
 {
 	public class FabricInit : MonoBehaviour
 	{
+		void Awake()
+		{
+			Fabric.Runtime.Fabric.Initialize();
+		}
 	}
 }
