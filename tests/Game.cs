@@ -17,7 +17,8 @@ public static class Game {
 	static readonly HttpClient http = new HttpClient(new HttpClientHandler { UseProxy = false });
 
 	static Game() {
-		string temp = Path.Combine(Path.GetTempPath(), "standin-tests-" + Environment.ProcessId);
+		string temp = Path.Combine(Path.GetTempPath(), "standin-tests");
+		if (Directory.Exists(temp)) Directory.Delete(temp, true);
 		Directory.CreateDirectory(temp);
 		Environment.SetEnvironmentVariable("TMPDIR", temp);
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

@@ -16,6 +16,7 @@ public class JobTests {
 		Assert.Equal("360", Object.FindObjectOfType<NativeReciver>().GetProductById("2").price);
 		Assert.Contains("Answers: SignUp", Log.ToString());
 		Assert.Contains("Answers: Login", Log.ToString());
+		Assert.Contains("FabricInitializer.JNI_InitializeFabric", Log.ToString());
 
 		Start(newDevice: false);
 		Assert.True(Until(() => Object.FindObjectOfType<TopSceneController>() != null));

@@ -19,7 +19,7 @@ namespace UnityEngine {
 			return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public override bool Equals(object other) { return other is Object ? this == (Object)other : other == null && destroyed; }
+		public override bool Equals(object other) { return ReferenceEquals(this, other) || other == null && destroyed; }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
