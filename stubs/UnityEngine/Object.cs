@@ -162,7 +162,7 @@ namespace UnityEngine {
 		internal readonly List<Transform> children = new List<Transform>();
 		public Vector3 localScale = new Vector3(1, 1, 1);
 
-		public Transform parent { get { return parentTransform; } set { SetParent(value); } }
+		public Transform parent { get { return parentTransform; } }
 
 		public void SetParent(Transform newParent) {
 			bool was = gameObject.activeInHierarchy;

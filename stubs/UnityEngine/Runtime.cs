@@ -68,7 +68,6 @@ namespace UnityEngine {
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void SetInt(string key, int value) { Set(key, value.ToString()); }
-		public static int GetInt(string key) { int v; return int.TryParse(Get(key, "0"), out v) ? v : 0; }
 		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static float GetFloat(string key) { float v; return float.TryParse(Get(key, "0"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : 0f; }
 		public static void SetString(string key, string value) { Set(key, value); }
