@@ -62,6 +62,7 @@ public static class Scenes {
 	public static void Top() {
 		GameObject root = new GameObject("TopSceneController");
 		TopSceneController top = root.AddComponent<TopSceneController>();
+		new GameObject("SoundEffectAdapter").AddComponent<SoundEffectAdapter>();
 		GameObject prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
 
