@@ -116,6 +116,9 @@ public class JobTests {
 		Assert.Equal("voice_1_1", Find("PlayMark").transform.parent.name);
 		Assert.True(Until(() => audio.isPlaying && audio.clip.name == "voice_1_2"));
 		Assert.True(Until(() => !audio.isPlaying));
+		Until(() => false, 0.3);
+		Assert.Equal("ねえ、まだ帰らないの？", Text("Titile#2"));
+		Assert.Equal("じゃあ、一緒に帰ろうよ。", Text("Titile#3"));
 
 		Click("voice_1_2", "TappedThis");
 		Assert.True(Until(() => audio.isPlaying && audio.clip.name == "voice_1_2"));
@@ -184,6 +187,8 @@ public class JobTests {
 		Assert.Contains("SoundEffectPlayer audio=Ok volume=0.5 playing", Commands.Show());
 
 		Assert.True(Until(() => Find("DramaNode(Clone)") != null));
+		Click("SoundEffectAdapter", "PlayCancel");
+		Assert.Contains("SoundEffectPlayer audio=Cancel volume=0.5 playing", Commands.Show());
 		AudioSource bgm = Audio("BgmPlayer");
 		Assert.Equal("Top", bgm.clip.name);
 		Click("DramaNode(Clone)", "TappedThis");

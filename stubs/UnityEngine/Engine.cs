@@ -224,6 +224,9 @@ namespace UnityEngine {
 				c.waiting = top.Current;
 				c.frame = frame;
 				if (c.waiting is WaitForSeconds) c.resumeAt = time + ((WaitForSeconds)c.waiting).seconds;
+				// It goes behind the others: each frame resumes them in the order that they yielded.
+				routines.Remove(c);
+				routines.Add(c);
 				return;
 			}
 		}
