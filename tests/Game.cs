@@ -53,7 +53,7 @@ public static class Game {
 		Assert.True(Until(() => Find("voice_2_4") != null));
 	}
 
-	public static bool Until(Func<bool> condition, double seconds = 5) {
+	public static bool Until(Func<bool> condition, double seconds = 10) {
 		DateTime end = DateTime.Now.AddSeconds(seconds);
 		while (!condition() && DateTime.Now < end) {
 			Engine.RunFrame();

@@ -215,11 +215,12 @@ public class JobTests {
 		var user = Post("t_user.php", "uuid=" + Me.instance.getUuId())[0];
 		Assert.Equal("山田花子4/1bluecurrysecret", (string)user["last_name"] + user["first_name"] + user["birth_m"] + "/" + user["birth_d"] + user["color"] + user["food"] + user["passwd"]);
 
-		api.UsertTakeOver("other-device", Me.instance.getUserId(), "secret", "1", ok => results.Add(ok));
-		api.UsertTakeOver("other-device", Me.instance.getUserId(), "wrong", "1", ok => results.Add(ok));
-		Assert.True(Until(() => results.Count == 7));
-		Assert.True(results[5]);
-		Assert.False(results[6]);
+		bool? right = null, wrong = null;
+		api.UsertTakeOver("other-device", Me.instance.getUserId(), "secret", "1", ok => right = ok);
+		api.UsertTakeOver("other-device", Me.instance.getUserId(), "wrong", "1", ok => wrong = ok);
+		Assert.True(Until(() => right != null && wrong != null));
+		Assert.True(right);
+		Assert.False(wrong);
 	}
 
 	[Fact]
