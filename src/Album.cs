@@ -209,7 +209,9 @@ public class Album : MonoBehaviour {
 		if (situation != null && !nowPlayingSituationId.Equals (situation_.situation_id)) {
 
 			for (int i = 0; i < situation.voices.Length ; i++) {
-				bundles [i].Unload (true);
+				if (bundles [i] != null) {
+					bundles [i].Unload (true);
+				}
 			}
 		}
 		// セットしたらロード
@@ -238,11 +240,16 @@ public class Album : MonoBehaviour {
 					
 					Debug.Log("ASSETBUNDLE LOADED!! :: " + situation.voices[index].assete_bundle);
 
-					// The callback does not check isSuccess. The asset name equals the bundle
-					// name.
-					AudioClip o = bundle.LoadAsset<AudioClip>(situation.voices[index].assete_bundle);
+					// The asset name equals the bundle name. A failed load leaves both slots null,
+					// shows the network error and clears nowPlayingSituationId so that the next tap
+					// loads again.
+					AudioClip o = isSuccess ? bundle.LoadAsset<AudioClip>(situation.voices[index].assete_bundle) : null;
 					clips[index] = o;
 					bundles[index] = bundle;
+					if (!isSuccess) {
+						nowPlayingSituationId = string.Empty;
+						PopupManager.instance.ShowNetWorkErrDialog ();
+					}
 
 					downloaded_file++;
 				});
@@ -325,7 +332,7 @@ public class Album : MonoBehaviour {
 			for (int i = 0; i < clips.Length; i++) {
 				// Clips are matched by asset name. The list cell GameObject must share that name
 				// for GameObject.Find.
-				if (clips [i].name.Equals (fileName)) {
+				if (clips [i] != null && clips [i].name.Equals (fileName)) {
 					gameObject.GetComponent<AudioSource > ().clip = clips [i];
 					gameObject.GetComponent<AudioSource >().volume = 1f;
 					gameObject.GetComponent<AudioSource > ().Play ();
@@ -423,5 +430,16 @@ public class Album : MonoBehaviour {
 	}
 
 	void Update () {
+	}
+
+	// シーンを離れる時に、読み込んだバンドルを解放
+	void OnDestroy () {
+		if (situation != null) {
+			for (int i = 0; i < situation.voices.Length; i++) {
+				if (bundles [i] != null) {
+					bundles [i].Unload (true);
+				}
+			}
+		}
 	}
 }

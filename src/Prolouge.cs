@@ -42,6 +42,8 @@ public class Prolouge : MonoBehaviour {
 	}
 
 	void OnEnable () {
+		// The previous story is dropped until the new one arrives.
+		isStoryDownLoad = false;
 		isNextStory =false;
 		isNextScene = false;
 		nextTime = 0;
@@ -61,13 +63,16 @@ public class Prolouge : MonoBehaviour {
 		resR.GetThumbnailImage("prologue/voice_"+ drama.drama_id +"_bg.png",(isSuccess,sp)=>{
 			if(isSuccess){
 				backGroundImage.sprite = sp;
-				// The story is requested only after the background image has loaded. The success
-				// flag is ignored, so a failed request still sets isStoryDownLoad with whatever
-				// arrayStory it returned.
+				// The story is requested only after the background image has loaded. A failed
+				// request shows the network error, as a failed image does.
 				tStoryAPI.Request(situation.situation_id,(isSuccess01,storys_)=>{
-					arrayStory = storys_ ;
-					isStoryDownLoad = true;
-					Loading.instance.HiddenLoading();
+					if(isSuccess01){
+						arrayStory = storys_ ;
+						isStoryDownLoad = true;
+						Loading.instance.HiddenLoading();
+					} else {
+						ErrProgress();
+					}
 				});
 			} else {
 				ErrProgress();

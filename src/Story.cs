@@ -187,14 +187,12 @@ public class Story : MonoBehaviour {
 					}
 					sprites [index] = sp;
 
-
-					// Only successful stills are counted. checkDownLoading waits for this count to
-					// reach the voice count before it moves on.
-					downloaded_still_file++;
-
 				} else {
 					Debug.Log ("読み込み失敗");
 				}
+				// A failed still is counted too, and its slot stays null. checkDownLoading waits
+				// for this count to reach the voice count before it moves on.
+				downloaded_still_file++;
 			});
 
 		}
@@ -210,12 +208,16 @@ public class Story : MonoBehaviour {
 		for(int voice = 0; voice < situation.voices.Length; voice++){
 			int index = voice;
 			// The callback fills its slot with no regard for order. downloaded_file counts
-			// arrivals, not positions.
+			// arrivals, failures included, not positions.
 			cachingLoadAssetBundle.LoadAssetBundle (situation.voices [voice].assete_bundle, 2, delegate(bool isSuccess, AssetBundle bundle) {
 				// The clip inside each bundle is loaded under the same name as the bundle itself.
-				AudioClip clip = bundle.LoadAsset<AudioClip> (situation.voices [index].assete_bundle);
+				// A failed load leaves both slots null and shows the network error.
+				AudioClip clip = isSuccess ? bundle.LoadAsset<AudioClip> (situation.voices [index].assete_bundle) : null;
 				clips [index] = clip;
 				bundles [index] = bundle;
+				if (!isSuccess) {
+					ErrProgress ();
+				}
 				downloaded_file++;
 			});
 		}

@@ -111,6 +111,13 @@ public class JobTests {
 	public void VoicesAutoPlayInOrderAndASecondTapStopsASinglePlay() {
 		ToList();
 		AudioSource audio = Audio("StoryList");
+		TProductVoice second = TDramaManager.instance.GetCurrent().situations[0].voices[1];
+		second.assete_bundle = "none";
+		Click("AlbumList(Clone)#1", "TappedAutoPlay");
+		Assert.True(Until(() => Find("LoadingView") == null && Find("AlertView") != null && audio.isPlaying));
+		Assert.True(Until(() => !audio.isPlaying));
+		second.assete_bundle = "voice_1_2";
+		Click("PopupManager", "TappedOK");
 		Click("AlbumList(Clone)#1", "TappedAutoPlay");
 		Assert.True(Until(() => audio.isPlaying && audio.clip.name == "voice_1_1"));
 		Assert.Equal("voice_1_1", Find("PlayMark").transform.parent.name);
@@ -152,6 +159,16 @@ public class JobTests {
 		Tap();
 		Assert.True(Until(() => Find("Story") != null));
 		Assert.Null(Find("Prologue"));
+
+		Assert.True(Until(() => Find("LoadingView2") == null));
+		Click("TopSceneController", "TappedStroyList");
+		Click("AlbumList(Clone)#1", "TappedBuy");
+		Environment.SetEnvironmentVariable("STANDIN_SERVER", "http://127.0.0.1:9");
+		Click("TopSceneController", "TappedRead");
+		bool alerted = Until(() => Find("AlertView") != null);
+		Environment.SetEnvironmentVariable("STANDIN_SERVER", Server);
+		Assert.True(alerted);
+		Assert.Equal(string.Empty, Text("PrologueText"));
 	}
 
 	[Fact]
@@ -175,6 +192,17 @@ public class JobTests {
 		Assert.Null(Find("Story"));
 		Assert.Equal("第2話", Text("StoryTitile"));
 		Assert.Equal("240円で購入", Text("BuyBtnText"));
+
+		Click("AlbumList(Clone)#1", "TappedBuy");
+		TProductVoice second = TDramaManager.instance.GetCurrentSituation().voices[1];
+		second.still_file = "none";
+		second.assete_bundle = "none";
+		Click("TopSceneController", "TappedStory");
+		Assert.True(Until(() => Find("LoadingView2") == null && audio.isPlaying));
+		Assert.NotNull(Find("AlertView"));
+		Click("Story", "tappedScreen");
+		Assert.Null(audio.clip);
+		Assert.Null(Find("BackGround").GetComponent<UnityEngine.UI.Image>().sprite);
 	}
 
 	[Fact]

@@ -19,7 +19,7 @@ namespace Api{
 			if(AppUtil.ImageDataPool.ContainsKey(thumImageName)){
 				callback.Invoke(true,AppUtil.ImageDataPool[thumImageName]);
 			}else{
-				StartCoroutine ( this.GetImageProgress( "http://app.example/assets/img/" , thumImageName,callback));
+				StartCoroutine ( this.GetImageProgress( "https://app.example/assets/img/" , thumImageName,callback));
 			}
 		}
 

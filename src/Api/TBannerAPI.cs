@@ -14,7 +14,7 @@ namespace Api{
 			WWWForm form = new WWWForm();
 			form.AddField("uuid",Me.instance.getUuId());
 
-			url="http://app.example/api/1.0/t_banner.php";
+			url="https://app.example/api/1.0/t_banner.php";
 			StartCoroutine(RequestProgres(form,callback));
 		}
 		//通信
@@ -33,6 +33,7 @@ namespace Api{
 				Debug.Log ("ERROR :: " + www.error);
 				callback.Invoke(false,null);
 			}
+			www.Dispose();
 			yield break;
 		}
 

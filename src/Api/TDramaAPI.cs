@@ -14,7 +14,7 @@ namespace Api{
 			WWWForm form = new WWWForm();
 			form.AddField("uuid",Me.instance.getUuId());
 
-			url="http://app.example/api/1.0/t_drama.php";
+			url="https://app.example/api/1.0/t_drama.php";
 			StartCoroutine(RequestProgres(form,callback));
 		}
 		//通信

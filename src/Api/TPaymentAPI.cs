@@ -24,7 +24,7 @@ namespace Api{
 			if(receipt!=string.Empty)form.AddField("receipt",receipt);
 			if(json_data!=string.Empty)form.AddField("json_data",json_data);
 
-			string url = "http://app.example/api/1.0/t_payment.php";
+			string url = "https://app.example/api/1.0/t_payment.php";
 			WWW www = new WWW(url,form);
 			bool isTimeOut=false;
 			float requestTime=Time.time;

@@ -13,7 +13,7 @@ namespace Api{
 		public void RequestAll(CallBackObject callback){
 			WWWForm form = new WWWForm();
 			form.AddField("uuid",Me.instance.getUuId());
-			url="http://app.example/api/1.0/t_product.php";
+			url="https://app.example/api/1.0/t_product.php";
 			StartCoroutine(RequestProgres(form,callback));
 		}
 		//通信

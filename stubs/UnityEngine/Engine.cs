@@ -142,6 +142,12 @@ namespace UnityEngine {
 			Call(b, "OnDisable");
 		}
 
+		// OnDisable, then OnDestroy if it woke.
+		static void Remove(MonoBehaviour b) {
+			Disable(b);
+			if (b.awoken) Call(b, "OnDestroy");
+		}
+
 		internal static void Activated(GameObject g, bool nowActive) {
 			List<GameObject> list = new List<GameObject>();
 			Hierarchy(g, list);
@@ -159,7 +165,7 @@ namespace UnityEngine {
 			GameObject g = o as GameObject;
 			if (g == null) {
 				Component c = (Component)o;
-				if (c is MonoBehaviour) Disable((MonoBehaviour)c);
+				if (c is MonoBehaviour) Remove((MonoBehaviour)c);
 				c.gameObject.components.Remove(c);
 				c.destroyed = true;
 				return;
@@ -168,7 +174,7 @@ namespace UnityEngine {
 			Hierarchy(g, list);
 			foreach (GameObject d in list) {
 				foreach (Component c in d.components.ToArray()) {
-					if (c is MonoBehaviour) Disable((MonoBehaviour)c);
+					if (c is MonoBehaviour) Remove((MonoBehaviour)c);
 				}
 			}
 			g.transform.SetParent(null);
