@@ -243,8 +243,7 @@ public class Album : MonoBehaviour {
 					// The asset name equals the bundle name. A failed load leaves both slots null,
 					// shows the network error and clears nowPlayingSituationId so that the next tap
 					// loads again.
-					AudioClip o = isSuccess ? bundle.LoadAsset<AudioClip>(situation.voices[index].assete_bundle) : null;
-					clips[index] = o;
+					clips[index] = isSuccess ? bundle.LoadAsset<AudioClip>(situation.voices[index].assete_bundle) : null;
 					bundles[index] = bundle;
 					if (!isSuccess) {
 						nowPlayingSituationId = string.Empty;
@@ -402,20 +401,16 @@ public class Album : MonoBehaviour {
 
 		for (int i = 0; i < drama.situations.Length ; i++) {
 
-			int index = i;
-		
 			// Each situation gets a spacer followed by its list cell. The scale is reset after
 			// reparenting into the grid.
-			GameObject List = Instantiate (AlbumSpace);
-			List.transform.SetParent(Grid.transform);
-			RectTransform ltransform = List.GetComponent<RectTransform>();
-			ltransform.localScale = new Vector3 (1 , 1 , 1);
+			GameObject space = Instantiate (AlbumSpace);
+			space.transform.SetParent(Grid.transform);
+			space.GetComponent<RectTransform>().localScale = new Vector3 (1 , 1 , 1);
 
 			GameObject gameObj = Instantiate (AlbumList);
-			gameObj.GetComponent<AlbumListNode> ().SetData (index, drama.situations [i], resR);
+			gameObj.GetComponent<AlbumListNode> ().SetData (i, drama.situations [i], resR);
 			gameObj.transform.SetParent(Grid.transform);
-			RectTransform transform = gameObj.GetComponent<RectTransform>();
-			transform.localScale = new Vector3 (1 , 1 , 1);
+			gameObj.GetComponent<RectTransform>().localScale = new Vector3 (1 , 1 , 1);
 		}
 	}
 	

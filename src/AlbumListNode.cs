@@ -97,13 +97,11 @@ public class AlbumListNode : MonoBehaviour {
 		}
 
 		for (int i = 0; i < situation.voices.Length; i++) {
-			GameObject g;
-			g = Instantiate (VoiceList) as GameObject;
+			GameObject g = Instantiate (VoiceList);
 			g.GetComponent<VoiceListNode> ().SetData (situation,situation.voices[i]);
 			g.transform.SetParent (Grid.transform);
-			RectTransform rt = g.GetComponent<RectTransform> ();
 			// After reparenting the scale can differ from 1, so it is reset.
-			rt.localScale = new Vector3 (1, 1, 1);
+			g.GetComponent<RectTransform> ().localScale = new Vector3 (1, 1, 1);
 		}
 
 	}

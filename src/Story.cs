@@ -212,8 +212,7 @@ public class Story : MonoBehaviour {
 			cachingLoadAssetBundle.LoadAssetBundle (situation.voices [voice].assete_bundle, 2, delegate(bool isSuccess, AssetBundle bundle) {
 				// The clip inside each bundle is loaded under the same name as the bundle itself.
 				// A failed load leaves both slots null and shows the network error.
-				AudioClip clip = isSuccess ? bundle.LoadAsset<AudioClip> (situation.voices [index].assete_bundle) : null;
-				clips [index] = clip;
+				clips [index] = isSuccess ? bundle.LoadAsset<AudioClip> (situation.voices [index].assete_bundle) : null;
 				bundles [index] = bundle;
 				if (!isSuccess) {
 					ErrProgress ();
@@ -241,7 +240,7 @@ public class Story : MonoBehaviour {
 		while (situation.voices.Length  > downloaded_still_file) {
 			downloaded = downloaded_still_file + downloaded_file;
 			Loading.instance.SetText (downloaded + "/" + total_download_file);
-			per = (float)downloaded / ((float)total_download_file);
+			per = (float)downloaded / total_download_file;
 			Loading.instance.GaugeUpDate (per);
 			yield return null;
 		}
@@ -249,7 +248,7 @@ public class Story : MonoBehaviour {
 		while (situation.voices.Length > downloaded_file) {
 			downloaded = downloaded_still_file + downloaded_file;
 			Loading.instance.SetText (downloaded + "/" + total_download_file);
-			per = (float)downloaded / ((float)total_download_file);
+			per = (float)downloaded / total_download_file;
 			Loading.instance.GaugeUpDate (per);
 			yield return null;
 		}
@@ -1224,11 +1223,10 @@ loopout:
 	/// string only reaches coroutines that were started by string.
 	/// </summary>
 	public IEnumerator TypeWitter(string storyText) {
-		string viewStoryText = storyText;
 		// Uses <= so the last step shows the whole string. For a 20-character line, i runs from 0
 		// to 20: the empty text shows at once and the full text after 2.0 s.
-		for (int i = 0; i <= viewStoryText.Length; i++) {
-			StoryText.text = viewStoryText.Substring (0, i);
+		for (int i = 0; i <= storyText.Length; i++) {
+			StoryText.text = storyText.Substring (0, i);
 			yield return new WaitForSeconds (0.1f);
 		}
 	}

@@ -104,8 +104,7 @@ namespace Api {
 			AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 			AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
 			AndroidJavaObject pm = context.Call<AndroidJavaObject>("getPackageManager");
-			AndroidJavaObject pInfo = pm.Call<AndroidJavaObject>("getPackageInfo", context.Call<string>("getPackageName"), pm.GetStatic<int>("GET_ACTIVITIES"));
-			return pInfo;
+			return pm.Call<AndroidJavaObject>("getPackageInfo", context.Call<string>("getPackageName"), pm.GetStatic<int>("GET_ACTIVITIES"));
 		}
 		/// <summary>
 		/// Android reports "is_ios" as 0 unconditionally. Only non-empty fields are added to the

@@ -16,8 +16,7 @@ namespace Fabric.Runtime.Internal
 
 		public override string Initialize()
 		{
-			string message =FabricInitializer.CallStatic<string> ("JNI_InitializeFabric");
-			return message;
+			return FabricInitializer.CallStatic<string> ("JNI_InitializeFabric");
 		}
 	}
 }
