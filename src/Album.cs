@@ -66,9 +66,9 @@ public class Album : MonoBehaviour {
 
 			if (isSuccess) {
 
-				tPaymentAPI.SendPayment(situation.product_id, SKU, orderId, signature, receipt, json_data, (bool isSuccess2, PaymentStatus paymentStatus)=> {
+				tPaymentAPI.SendPayment(situation.product_id, SKU, orderId, signature, receipt, json_data, (bool isSent, PaymentStatus paymentStatus)=> {
 
-					if (isSuccess2) { 
+					if (isSent) { 
 						BuyBtn.SetActive(false);
 						ReadBtn.SetActive(true);
 
@@ -82,14 +82,14 @@ public class Album : MonoBehaviour {
 						// ロードしなおしておく
 						ReLoad();
 
-						PopupManager.instance.ShowAlert("購入完了！", "人気モデル「佐藤あかり」と本作だけのドキドキのストーリーを楽しんでね！", "OK", (bool isSuccess3) => {
+						PopupManager.instance.ShowAlert("購入完了！", "人気モデル「佐藤あかり」と本作だけのドキドキのストーリーを楽しんでね！", "OK", (bool isOk) => {
 						});
 
 						Loading.instance.HiddenLoading();
 
 					} else {
 						Loading.instance.HiddenLoading();
-						PopupManager.instance.ShowAlert(string.Empty, "購入に失敗しました", "OK", (bool isSuccess3) => {
+						PopupManager.instance.ShowAlert(string.Empty, "購入に失敗しました", "OK", (bool isOk) => {
 						});
 					}
 
@@ -97,7 +97,7 @@ public class Album : MonoBehaviour {
 
 			} else {
 				Loading.instance.HiddenLoading();
-				PopupManager.instance.ShowAlert(string.Empty, "購入に失敗しました", "OK", (bool isSuccess3) => {
+				PopupManager.instance.ShowAlert(string.Empty, "購入に失敗しました", "OK", (bool isOk) => {
 				});
 			}
 			
@@ -149,8 +149,8 @@ public class Album : MonoBehaviour {
 
 		// For situation_id "12", this loads "product_thum_big/product_thum_big_12.png". On failure
 		// the spinner stays visible.
-		resR.GetThumbnailImage("product_thum_big/product_thum_big_" + situation.situation_id + ".png", (bool isSuccess2,Sprite  sp) => {
-			if (isSuccess2) {
+		resR.GetThumbnailImage("product_thum_big/product_thum_big_" + situation.situation_id + ".png", (bool isSuccess,Sprite  sp) => {
+			if (isSuccess) {
 				StoryThum.sprite = sp;
 				MiniLoading.SetActive (false);
 			}else{

@@ -37,9 +37,9 @@ public class AlbumListNode : MonoBehaviour {
 		Debug.Log("AlbumListNode :: TappedAutoPlay");
 		FindObjectOfType<Album>().TappedAutoPlay(situation);
 	}
-	public void TappedSinglePlay(string asseteBundel_)
+	public void TappedSinglePlay(string bundleName)
 	{
-		FindObjectOfType<Album>().TappedSinglePlay(situation,asseteBundel_);
+		FindObjectOfType<Album>().TappedSinglePlay(situation,bundleName);
 	}
 
 	public void SetData(int index,TSituation situation_, Api.ResRequest resR_){
@@ -63,8 +63,8 @@ public class AlbumListNode : MonoBehaviour {
 
 		// The thumbnail path is built from situation_id. On failure the loading spinner stays up
 		// and the animation stays frozen.
-		resR.GetThumbnailImage("product_thum/product_thum_"+situation.situation_id+".png",(isSuccess2,sp)=>{
-			if(isSuccess2){
+		resR.GetThumbnailImage("product_thum/product_thum_"+situation.situation_id+".png",(isSuccess,sp)=>{
+			if(isSuccess){
 				Thum.sprite = sp;
 				MiniLoading.SetActive(false);
 				StartCoroutine(startAnime(index));
@@ -79,8 +79,8 @@ public class AlbumListNode : MonoBehaviour {
 	public IEnumerator startAnime(int index)
 	{
 		// Entries are staggered by 0.2 seconds per index, so entry 3 starts after 0.6 seconds.
-		float deley = (index ) / 5f ;
-		yield return new WaitForSeconds(deley);
+		float delay = (index ) / 5f ;
+		yield return new WaitForSeconds(delay);
 
 		GetComponent<Animator> ().speed = 1;
 			

@@ -12,8 +12,8 @@ public class CampaignBannerNode : MonoBehaviour {
 		// and the spinner stays visible.
 		GetComponent<Animator> ().speed = 0;
 		banner = banner_;
-		resR.GetThumbnailImage("top_banner/"+ banner.image_url,(isSuccess2,sp)=>{
-			if(isSuccess2){
+		resR.GetThumbnailImage("top_banner/"+ banner.image_url,(isSuccess,sp)=>{
+			if(isSuccess){
 				GetComponent<Image>().sprite = sp;
 				MiniLoading.SetActive(false);
 				StartCoroutine(startAnime(index));
@@ -26,8 +26,8 @@ public class CampaignBannerNode : MonoBehaviour {
 	public IEnumerator startAnime(int index)
 	{
 		// Banners are staggered by 0.2 seconds per index.
-		float deley = (index ) / 5f ;
-		yield return new WaitForSeconds(deley);
+		float delay = (index ) / 5f ;
+		yield return new WaitForSeconds(delay);
 
 		GetComponent<Animator> ().speed = 1;
 

@@ -12,8 +12,8 @@ public class DramaNode : MonoBehaviour {
 		// seconds.
 		GetComponent<Animator> ().speed = 0;
 		drama = drama_;
-		resR.GetThumbnailImage("top_banner/top_banner_"+drama.drama_id+".png",(isSuccess2,sp)=>{
-			if(isSuccess2){
+		resR.GetThumbnailImage("top_banner/top_banner_"+drama.drama_id+".png",(isSuccess,sp)=>{
+			if(isSuccess){
 				GetComponent<Image>().sprite = sp;
 				MiniLoading.SetActive(false);
 				StartCoroutine(startAnime(index));
@@ -25,8 +25,8 @@ public class DramaNode : MonoBehaviour {
 
 	public IEnumerator startAnime(int index)
 	{
-		float deley = (index ) / 5f ;
-		yield return new WaitForSeconds(deley);
+		float delay = (index ) / 5f ;
+		yield return new WaitForSeconds(delay);
 
 		GetComponent<Animator> ().speed = 1;
 			

@@ -26,7 +26,7 @@ public class Prolouge : MonoBehaviour {
 
 	float nextTime;
 	int length ;
-	int tmpLinuNumber ;
+	int tmpLineNumber ;
 
 	//受け取った時のモデル
 	TDrama drama;
@@ -65,8 +65,8 @@ public class Prolouge : MonoBehaviour {
 				backGroundImage.sprite = sp;
 				// The story is requested only after the background image has loaded. A failed
 				// request shows the network error, as a failed image does.
-				tStoryAPI.Request(situation.situation_id,(isSuccess01,storys_)=>{
-					if(isSuccess01){
+				tStoryAPI.Request(situation.situation_id,(isStoryLoaded,storys_)=>{
+					if(isStoryLoaded){
 						arrayStory = storys_ ;
 						isStoryDownLoad = true;
 						Loading.instance.HiddenLoading();
@@ -83,7 +83,7 @@ public class Prolouge : MonoBehaviour {
 	void OnDisable(){
 		length = 0;
 		lineNumber = 0;
-		tmpLinuNumber = 0;
+		tmpLineNumber = 0;
 		CharaNamePlate.SetActive(false);
 	}
 
@@ -143,11 +143,11 @@ public class Prolouge : MonoBehaviour {
 		length = 0;
 
 		isNextStory =false;
-		tmpLinuNumber++;
+		tmpLineNumber++;
 
 		// The name plate is set only when a line advances, so the first line's name is never shown
 		// here.
-		lineNumber = tmpLinuNumber;
+		lineNumber = tmpLineNumber;
 
 		if (lineNumber < arrayStory.Length) {
 			//名前があったらプレート表示

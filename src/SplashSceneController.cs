@@ -6,7 +6,7 @@ using Fabric.Answers;
 
 public class SplashSceneController : MonoBehaviour {
 
-	TUserAPI tUser;
+	TUserAPI tUserAPI;
 	// Use this for initialization
 	private void Awake()
 	{
@@ -23,8 +23,8 @@ public class SplashSceneController : MonoBehaviour {
 
 		BgmPlayer.instance.SetBGM ("Top");
 
-		tUser = gameObject.AddComponent<TUserAPI> ();
-		tUser.UserUpdate (Me.instance.getUuId(), string.Empty, string.Empty, string.Empty, (bool isSuccess) => {
+		tUserAPI = gameObject.AddComponent<TUserAPI> ();
+		tUserAPI.UserUpdate (Me.instance.getUuId(), string.Empty, string.Empty, string.Empty, (bool isSuccess) => {
 			if (isSuccess) {
 				// AndroidProduct情報をセットする
 				FindObjectOfType<NativeReciver>().GetProduct();

@@ -287,7 +287,7 @@ public class Story : MonoBehaviour {
 			CloseButton.SetActive (true);
 		} else if (gameObject.GetComponent<AudioSource> ().isPlaying) {
 			gameObject.GetComponent<AudioSource> ().Stop ();
-			StopCoroutine ("TypeWitter");
+			StopCoroutine ("TypeWriter");
 			tappedScreen ();
 		} else {
 
@@ -319,8 +319,8 @@ public class Story : MonoBehaviour {
 								// situation's id. The purchased branches use a fixed file per
 								// product, shown in StoryThum2.
 								resR.GetThumbnailImage ("product_thum_big/product_thum_big_"
-								+ tDramas [i].situations [j].situation_id + ".png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								+ tDramas [i].situations [j].situation_id + ".png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										StoryThum.sprite = sp;
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
@@ -360,8 +360,8 @@ public class Story : MonoBehaviour {
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
 								// Thumbnail goes into StoryThum2, and only a success hides
 								// MiniLoading2.
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_2.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_2.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -399,8 +399,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_3.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_3.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -437,8 +437,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_5.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_5.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -476,8 +476,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_6.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_6.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -515,8 +515,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_7.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_7.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -554,8 +554,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_8.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_8.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -592,8 +592,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_10.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_10.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -630,8 +630,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_11.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_11.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -668,8 +668,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_12.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_12.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -706,8 +706,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_13.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_13.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -744,8 +744,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_15.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_15.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -782,8 +782,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_16.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_16.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -820,8 +820,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_17.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_17.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -858,8 +858,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_18.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_18.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -896,8 +896,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_20.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_20.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -934,8 +934,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_21.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_21.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -972,8 +972,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_22.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_22.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -1010,8 +1010,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_23.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_23.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -1048,8 +1048,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_25.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_25.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -1086,8 +1086,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_26.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_26.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -1124,8 +1124,8 @@ public class Story : MonoBehaviour {
 								PlayerPrefs.SetInt ("FreeFinishPop2", 1);
 
 								TDramaManager.instance.SetCurrentSituation (tDramas [i].situations [j]);
-								resR.GetThumbnailImage ("product_thum_big/product_thum_big_27.png", delegate(bool isSuccess2, Sprite sp) {
-									if (isSuccess2) {
+								resR.GetThumbnailImage ("product_thum_big/product_thum_big_27.png", delegate(bool isSuccess, Sprite sp) {
+									if (isSuccess) {
 										Debug.Log ("サムネイル読み込みしてる");
 										Debug.Log (sp);
 										StoryThum2.sprite = sp;
@@ -1163,8 +1163,8 @@ public class Story : MonoBehaviour {
 					// fixed index, so this needs at least 6 dramas, and the sixth needs at least 5
 					// situations, or it throws IndexOutOfRangeException.
 					TDramaManager.instance.SetCurrentSituation (tDramas [5].situations [4]);
-					resR.GetThumbnailImage ("product_thum_big/product_thum_big_28.png", delegate(bool isSuccess2, Sprite sp) {
-						if (isSuccess2) {
+					resR.GetThumbnailImage ("product_thum_big/product_thum_big_28.png", delegate(bool isSuccess, Sprite sp) {
+						if (isSuccess) {
 							Debug.Log ("サムネイル読み込みしてる");
 							Debug.Log (sp);
 							StoryThum2.sprite = sp;
@@ -1207,7 +1207,7 @@ loopout:
 				gameObject.GetComponent<AudioSource> ().clip = clips [current_voice_num];
 				gameObject.GetComponent<AudioSource> ().volume = 1f;
 				gameObject.GetComponent<AudioSource> ().Play ();
-				StartCoroutine ("TypeWitter", situation.voices [current_voice_num].words);
+				StartCoroutine ("TypeWriter", situation.voices [current_voice_num].words);
 				// Advanced after starting playback. Once it equals clips.Length, the next tap goes
 				// to the end-of-episode branch.
 				current_voice_num++;
@@ -1219,10 +1219,10 @@ loopout:
 
 	/// <summary>
 	/// Typing coroutine for one line. It adds one character every 0.1 s. It is started by name in
-	/// tappedScreen so that StopCoroutine("TypeWitter") there can stop it, because stopping by
+	/// tappedScreen so that StopCoroutine("TypeWriter") there can stop it, because stopping by
 	/// string only reaches coroutines that were started by string.
 	/// </summary>
-	public IEnumerator TypeWitter(string storyText) {
+	public IEnumerator TypeWriter(string storyText) {
 		// Uses <= so the last step shows the whole string. For a 20-character line, i runs from 0
 		// to 20: the empty text shows at once and the full text after 2.0 s.
 		for (int i = 0; i <= storyText.Length; i++) {

@@ -244,8 +244,8 @@ public class JobTests {
 		Assert.Equal("山田花子4/1bluecurrysecret", (string)user["last_name"] + user["first_name"] + user["birth_m"] + "/" + user["birth_d"] + user["color"] + user["food"] + user["passwd"]);
 
 		bool? right = null, wrong = null;
-		api.UsertTakeOver("other-device", Me.instance.getUserId(), "secret", "1", ok => right = ok);
-		api.UsertTakeOver("other-device", Me.instance.getUserId(), "wrong", "1", ok => wrong = ok);
+		api.UserTakeOver("other-device", Me.instance.getUserId(), "secret", "1", ok => right = ok);
+		api.UserTakeOver("other-device", Me.instance.getUserId(), "wrong", "1", ok => wrong = ok);
 		Assert.True(Until(() => right != null && wrong != null));
 		Assert.True(right);
 		Assert.False(wrong);
@@ -256,18 +256,18 @@ public class JobTests {
 		ToTop();
 		Api.ZipRequest zip = Find("TopSceneController").AddComponent<Api.ZipRequest>();
 		string saved = null;
-		zip.SaveZipFife("sample.zip", (ok, path, dir) => saved = ok ? path : "failed");
+		zip.SaveZipFile("sample.zip", (ok, path, dir) => saved = ok ? path : "failed");
 		Assert.True(Until(() => saved != null));
 		Assert.True(File.Exists(saved));
 		Assert.StartsWith(Application.temporaryCachePath, saved);
 		Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "assets/voice/sample.zip")), File.ReadAllBytes(saved));
 
 		string again = null;
-		zip.SaveZipFife("sample.zip", (ok, path, dir) => again = path);
+		zip.SaveZipFile("sample.zip", (ok, path, dir) => again = path);
 		Assert.Equal(saved, again);
 
 		bool? unknown = null;
-		zip.SaveZipFife("none.zip", (ok, path, dir) => unknown = ok);
+		zip.SaveZipFile("none.zip", (ok, path, dir) => unknown = ok);
 		Assert.True(Until(() => unknown != null));
 		Assert.False(unknown);
 	}

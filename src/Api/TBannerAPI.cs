@@ -15,10 +15,10 @@ namespace Api{
 			form.AddField("uuid",Me.instance.getUuId());
 
 			url="https://app.example/api/1.0/t_banner.php";
-			StartCoroutine(RequestProgres(form,callback));
+			StartCoroutine(RequestProgress(form,callback));
 		}
 		//通信
-		private IEnumerator RequestProgres(WWWForm form,CallBackObject callback){
+		private IEnumerator RequestProgress(WWWForm form,CallBackObject callback){
 			WWW www = new WWW(url,form);
 			yield return www;
 

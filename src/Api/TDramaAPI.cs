@@ -5,7 +5,7 @@ using LitJson;
 namespace Api{
 	public class TDramaAPI : MonoBehaviour
 	{
-		public delegate void CallBackObject(bool isSuccess, TDrama[] episode);
+		public delegate void CallBackObject(bool isSuccess, TDrama[] dramas);
 		
 		private string url;
 		
@@ -15,10 +15,10 @@ namespace Api{
 			form.AddField("uuid",Me.instance.getUuId());
 
 			url="https://app.example/api/1.0/t_drama.php";
-			StartCoroutine(RequestProgres(form,callback));
+			StartCoroutine(RequestProgress(form,callback));
 		}
 		//通信
-		private IEnumerator RequestProgres(WWWForm form,CallBackObject callback){
+		private IEnumerator RequestProgress(WWWForm form,CallBackObject callback){
 			WWW www = new WWW(url,form);
 			yield return www;
 			

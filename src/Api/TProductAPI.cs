@@ -5,7 +5,7 @@ using LitJson;
 namespace Api{
 	public class TProductAPI : MonoBehaviour
 	{
-		public delegate void CallBackObject(bool isSuccess, TProduct[] episode);
+		public delegate void CallBackObject(bool isSuccess, TProduct[] products);
 		
 		private string url;
 		
@@ -14,10 +14,10 @@ namespace Api{
 			WWWForm form = new WWWForm();
 			form.AddField("uuid",Me.instance.getUuId());
 			url="https://app.example/api/1.0/t_product.php";
-			StartCoroutine(RequestProgres(form,callback));
+			StartCoroutine(RequestProgress(form,callback));
 		}
 		//通信
-		private IEnumerator RequestProgres(WWWForm form,CallBackObject callback){
+		private IEnumerator RequestProgress(WWWForm form,CallBackObject callback){
 			WWW www = new WWW(url,form);
 			yield return www;
 			

@@ -25,7 +25,7 @@ namespace Api {
 		/**
 		 * 引き継ぎUserUpdate
 		 */
-		public void UsertTakeOver(string uuid,  string userId, string passWord, string takeover, CallBackUserUpdate callback){
+		public void UserTakeOver(string uuid,  string userId, string passWord, string takeover, CallBackUserUpdate callback){
 
 			// A non-empty takeover changes how the response is read. Success means at least one
 			// user came back, and the local user is not overwritten.

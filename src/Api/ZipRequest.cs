@@ -22,15 +22,15 @@ namespace Api {
 			if (AppUtil.ImageDataPool == null) AppUtil.ImageDataPool = new Dictionary<string, Sprite>();
 		}
 
-		public  void SaveZipFife (string zipName , CallBack callback) {
-			StartCoroutine (GetImageProgress (AppConfig.API_RES_ASSETE_URL, zipName, callback));
+		public  void SaveZipFile (string zipName , CallBack callback) {
+			StartCoroutine (SaveZipProgress (AppConfig.API_RES_ASSETE_URL, zipName, callback));
 		}
 
 		public float getProgress () {
 			return progress;
 		}
 
-		private IEnumerator GetImageProgress(string url, string zipName, CallBack callback) {
+		private IEnumerator SaveZipProgress(string url, string zipName, CallBack callback) {
 
 			bool isSaved = false;
 
